@@ -1,0 +1,20 @@
+using System.IO.Ports;
+
+namespace TorreVik.Controller
+{
+    /// <summary>
+    /// Base for one request/response exchange with the controller over the shared serial port.
+    /// </summary>
+    public abstract class AbstractOSDOperation : IMCUData
+    {
+        protected SerialPort Serial;
+        protected byte[] SendCmd;
+        protected int SendCmdLen;
+        protected string CmdString;
+        /// <summary>
+        /// Returns the raw reply buffer, or null when the operation has nothing to send.
+        /// </summary>
+        public abstract byte[] QueryDataFromMCU();
+        public abstract void ProccessDataFromMCU();
+    }
+}
