@@ -12,23 +12,10 @@ namespace TorreVik.Controller
     /// them to send, and the port to use. Each subclass sends the command and returns the raw
     /// reply.
     /// </summary>
-    public abstract class AbstractOSDOperation
+    public abstract partial class AbstractOSDOperation
     {
-        /// <summary>
-        /// Only the first SendCmdLen bytes of this array go on the wire, so the array may be longer
-        /// than the command.
-        /// </summary>
-        public byte[] SendCmd { get; set; } = null;
-        public int SendCmdLen { get; set; } = 0;
-        public SerialPort Serial { get; set; }
         public byte[] ReceiveDataBuf { get; set; } = null;
         public int ReceiveDataLen { get; set; } = 0;
-
-        /// <summary>
-        /// Returns the raw 256-byte receive buffer. Bytes past what the port delivered stay zero.
-        /// </summary>
-        public abstract byte[] QueryDataFromMCU();
-        public abstract void ProccessDataFromMCU();
     }
 
     public class PanelIndexSelect : AbstractOSDOperation

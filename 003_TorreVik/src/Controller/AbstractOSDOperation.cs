@@ -5,7 +5,7 @@ namespace TorreVik.Controller
     /// <summary>
     /// Base for one request/response exchange with the controller over the shared serial port.
     /// </summary>
-    public abstract class AbstractOSDOperation : IMCUData
+    public abstract partial class AbstractOSDOperation : IMCUData
     {
         protected SerialPort Serial;
         protected byte[] SendCmd;
