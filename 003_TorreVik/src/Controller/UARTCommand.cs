@@ -117,6 +117,8 @@ namespace TorreVik.Controller
                     break;
 
                 case "DL?":
+                case "LL?":
+                case "SY?":
                     datalen = 0;
                     sendCmd[sendCmdLen++] = 0;
                     sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
@@ -153,6 +155,9 @@ namespace TorreVik.Controller
                     sendCmd[sendCmdLen++] = CalculateIDCHK(data, datalen);
                     break;
 
+                case "LED":
+                case "LST":
+                case "LSD":
                 case "PTC":
                     cmd = (byte)value[0];
                     datalen = 1;
@@ -168,6 +173,18 @@ namespace TorreVik.Controller
                     sendCmd[sendCmdLen++] = datalen;
                     sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
                     sendCmd[sendCmdLen++] = cmd;
+                    sendCmd[sendCmdLen++] = CalculateIDCHK(data, datalen);
+                    break;
+
+                case "LSL":
+                case "LSB":
+                    datalen = (byte)data.Length;
+                    sendCmd[sendCmdLen++] = datalen;
+                    sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
+                    foreach (byte _data in data)
+                    {
+                        sendCmd[sendCmdLen++] = _data;
+                    }
                     sendCmd[sendCmdLen++] = CalculateIDCHK(data, datalen);
                     break;
 
@@ -248,7 +265,7 @@ namespace TorreVik.Controller
             string jsonData = string.Empty;
             string baseBoardModelName = GetBaseBoardModelName();
             // The path is built from the current working directory, not the program's own folder.
-            string profilePath = System.IO.Directory.GetCurrentDirectory() + @"\MxOsdProfile\" + "MxOsdProfile[" + baseBoardModelName + "].json";
+            string profilePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "MxOsdProfile", "MxOsdProfile[" + baseBoardModelName + "].json");
             try
             {
                 jsonData = System.IO.File.ReadAllText(profilePath);
