@@ -50,7 +50,8 @@ namespace PanelMcu
             string slaveName = Marshal.PtrToStringAnsi(ttyname(slave));
             File.Delete(port);
             File.CreateSymbolicLink(port, slaveName);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => File.Delete(port);
+            using PosixSignalRegistration terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, signal => File.Delete(port));
+            using PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, signal => File.Delete(port));
             Console.WriteLine("PanelMcu: {0} -> {1}", port, slaveName);
 
             new Thread(Serve) { IsBackground = true }.Start();
