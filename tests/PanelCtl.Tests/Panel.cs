@@ -29,7 +29,7 @@ namespace PanelCtl.Tests
             return Path.Combine(root.FullName, project, "bin", framework.Parent.Name, framework.Name);
         }
 
-        public static ProcessStartInfo StartInfo(string program, string arguments, string directory)
+        public static ProcessStartInfo StartInfo(string program, string directory, params string[] arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo(program, arguments)
             {
@@ -54,16 +54,16 @@ namespace PanelCtl.Tests
         private readonly List<string> _lines = new List<string>();
         public Process Process { get; }
 
-        public Started(string program, string arguments, string directory, string readyLine)
+        public Started(string program, string directory, string readyLine, params string[] arguments)
         {
-            Process = Process.Start(Panel.StartInfo(program, arguments, directory));
+            Process = Process.Start(Panel.StartInfo(program, directory, arguments));
             Process.OutputDataReceived += (sender, e) =>
             {
                 if (e.Data != null)
                     lock (_lines) _lines.Add(e.Data);
             };
             Process.BeginOutputReadLine();
-            Assert.True(WaitFor(readyLine), program + " did not start");
+            Assert.True(readyLine == null || WaitFor(readyLine), program + " did not start");
         }
 
         public bool WaitFor(string text)
@@ -108,7 +108,7 @@ namespace PanelCtl.Tests
         protected PanelMcuFixture(string project)
         {
             Directory = Panel.OutputOf(project);
-            Mcu = new Started(Path.Combine(Panel.OutputOf("stubs/PanelMcu"), "PanelMcu"), "COM3", Directory, "PanelMcu:");
+            Mcu = new Started(Path.Combine(Panel.OutputOf("stubs/PanelMcu"), "PanelMcu"), Directory, "PanelMcu:", "COM3");
         }
 
         public virtual void Dispose() => Mcu.Dispose();

@@ -150,6 +150,9 @@ namespace TorreVik.Controller
             catch (Exception ex)
             {
                 logger.LogEvent(ex.Message);
+                _npServer.Close();
+                _npServer = null;
+                BeginCommunication();
             }
         }
 
@@ -303,7 +306,7 @@ namespace TorreVik.Controller
         /// </summary>
         void StartFuncButtonTouchUtility()
         {
-            string uiName = Path.GetFileNameWithoutExtension(".\\FuncButtonTouch.exe");
+            string uiName = Path.GetFileNameWithoutExtension("./FuncButtonTouch.exe");
             while (true)
             {
                 if (Process.GetProcessesByName(uiName).Count() == 0)

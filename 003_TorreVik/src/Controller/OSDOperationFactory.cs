@@ -57,6 +57,27 @@ namespace TorreVik.Controller
                 case "OSD":
 
                     return new OSDConfig(_serial, _sendCmd, _sendCmdLen);
+                case "SY?":
+
+                    return new SystemStatus(_serial, _sendCmd, _sendCmdLen);
+                case "LED":
+
+                    return new LEDStatus(_serial, _sendCmd, _sendCmdLen);
+                case "LL?":
+
+                    return new LightSensorLevelValue(_serial, _sendCmd, _sendCmdLen);
+                case "LSL":
+
+                    return new LightSensorLevelLimit(_serial, _sendCmd, _sendCmdLen);
+                case "LSB":
+
+                    return new LightSensorLevelBrightness(_serial, _sendCmd, _sendCmdLen);
+                case "LST":
+
+                    return new LightSensorLevelHoldTime(_serial, _sendCmd, _sendCmdLen);
+                case "LSD":
+
+                    return new LightSensorRawData(_serial, _sendCmd, _sendCmdLen);
                 default:
                     // Unknown types throw, and AcceptConnection catches and logs the error.
                     throw new Exception();
