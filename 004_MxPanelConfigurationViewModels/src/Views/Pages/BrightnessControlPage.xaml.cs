@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using MxPanelConfiguration.ViewModels.Pages;
+using Wpf.Ui.Abstractions.Controls;
+
+namespace MxPanelConfiguration.Views.Pages
+{
+    /// <summary>
+    /// Takes its view model as its DataContext. Runs PageLoadedCommand each time it is loaded.
+    /// </summary>
+    public partial class BrightnessControlPage : Page, INavigableView<BrightnessControlViewModel>
+    {
+        public BrightnessControlViewModel ViewModel { get; } = new BrightnessControlViewModel();
+
+        public BrightnessControlPage()
+        {
+            DataContext = ViewModel;
+            InitializeComponent();
+            Loaded += (sender, e) => ViewModel.PageLoadedCommand.Execute(null);
+        }
+    }
+}
