@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PanelCtl.Tests
@@ -28,9 +29,10 @@ namespace PanelCtl.Tests
         {
             string request = "{\"Type\":\"" + type + "\",\"Value\":[" + string.Join(",", values) + "]}";
             using Process client = Process.Start(Panel.StartInfo(Path.Combine(Panel.OutputOf("stubs/PipeClient"), "PipeClient"), Directory, request));
-            string reply = client.StandardOutput.ReadToEnd().Trim();
-            client.WaitForExit();
-            return reply;
+            Task<string> reply = client.StandardOutput.ReadToEndAsync();
+            if (!client.WaitForExit(20000))
+                client.Kill();
+            return reply.Result.Trim();
         }
 
         public override void Dispose()
