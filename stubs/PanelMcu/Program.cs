@@ -103,15 +103,16 @@ namespace PanelMcu
                     if (headerOk && pending.Count < total)
                         break;
                     byte[] frame = pending.Take(total).ToArray();
-                    if (!headerOk || (len > 0 && Checksum(frame.Skip(7).Take(len)) != frame[total - 1]))
+                    byte[] data = frame.Skip(7).Take(len).ToArray();
+                    if (!headerOk || (len > 0 && Checksum(data) != frame[total - 1]))
                     {
                         pending.RemoveAt(0);
                         continue;
                     }
                     pending.RemoveRange(0, total);
                     string command = Encoding.ASCII.GetString(frame, 2, 3);
-                    byte[] reply = Answer(command, frame.Skip(7).Take(len).ToArray());
-                    Console.WriteLine("{0} [{1}] -> [{2}]", command, string.Join(" ", frame.Skip(7).Take(len)),
+                    byte[] reply = Answer(command, data);
+                    Console.WriteLine("{0} [{1}] -> [{2}]", command, string.Join(" ", data),
                         reply == null ? "no answer" : string.Join(" ", reply));
                     if (reply != null)
                         Send(command, reply);

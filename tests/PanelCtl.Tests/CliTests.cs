@@ -22,11 +22,8 @@ namespace PanelCtl.Tests
 
         private string Run(string arguments)
         {
-            using var cli = System.Diagnostics.Process.Start(Panel.StartInfo(
-                Path.Combine(_panel.Directory, "brinofen-mpc-panel-ctl"), _panel.Directory, arguments.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)));
-            string output = cli.StandardOutput.ReadToEnd();
-            cli.WaitForExit();
-            return output;
+            return Panel.Run(Path.Combine(_panel.Directory, "brinofen-mpc-panel-ctl"), _panel.Directory,
+                arguments.Split(' ', System.StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Theory]

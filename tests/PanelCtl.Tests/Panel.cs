@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +41,19 @@ namespace PanelCtl.Tests
             };
             info.Environment["MX_BASEBOARD_CONFIG_OPTIONS"] = BoardOptions;
             return info;
+        }
+
+        /// <summary>
+        /// Runs a program to its end and gives what it printed; one still running after 20 s is
+        /// killed, so a missing reply fails a test instead of hanging it.
+        /// </summary>
+        public static string Run(string program, string directory, params string[] arguments)
+        {
+            using Process process = Process.Start(StartInfo(program, directory, arguments));
+            Task<string> output = process.StandardOutput.ReadToEndAsync();
+            if (!process.WaitForExit(20000))
+                process.Kill();
+            return output.Result;
         }
     }
 

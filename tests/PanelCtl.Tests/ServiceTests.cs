@@ -1,6 +1,4 @@
-using System.Diagnostics;
 using System.IO;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace PanelCtl.Tests
@@ -28,11 +26,7 @@ namespace PanelCtl.Tests
         public string Send(string type, params int[] values)
         {
             string request = "{\"Type\":\"" + type + "\",\"Value\":[" + string.Join(",", values) + "]}";
-            using Process client = Process.Start(Panel.StartInfo(Path.Combine(Panel.OutputOf("stubs/PipeClient"), "PipeClient"), Directory, request));
-            Task<string> reply = client.StandardOutput.ReadToEndAsync();
-            if (!client.WaitForExit(20000))
-                client.Kill();
-            return reply.Result.Trim();
+            return Panel.Run(Path.Combine(Panel.OutputOf("stubs/PipeClient"), "PipeClient"), Directory, request).Trim();
         }
 
         public override void Dispose()
