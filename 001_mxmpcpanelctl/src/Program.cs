@@ -728,7 +728,8 @@ namespace mx_mpc_panel_ctl
             }
             else if (opts.LEDStatus)
             {
-                if (inputValue.Count > 1)
+                // --keep is one of the raw arguments, so with it a colour value makes the count 3.
+                if (inputValue.Count > (opts.LEDKeep ? 2 : 1))
                 {
                     // --keep only changes the set path; "--led --keep" with no colour value still
                     // performs a plain get.

@@ -55,6 +55,7 @@ namespace PanelCtl.Tests
         public void LedKeptIsReadBackAsRetained()
         {
             Run("--led 2 --keep");
+            Assert.Contains("LED status: Red (Retain on reboot)", Run("--led --keep"));
             Assert.Contains("LED status: Red (Retain on reboot)", Run("--led"));
         }
 
