@@ -8,7 +8,7 @@ namespace System.Management
     /// <summary>
     /// Answers a Win32_BaseBoard query with one board; any other query finds nothing.
     /// </summary>
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private string _query;
 
@@ -17,21 +17,32 @@ namespace System.Management
             _query = query;
         }
 
-        public ManagementObject[] Get()
+        public ManagementObjectCollection Get()
         {
             string options = Environment.GetEnvironmentVariable("MX_BASEBOARD_CONFIG_OPTIONS");
+            var boards = new ManagementObjectCollection();
             if (options == null || !_query.Contains("Win32_BaseBoard", StringComparison.OrdinalIgnoreCase))
-                return new ManagementObject[0];
+                return boards;
             var board = new ManagementObject();
             board.Properties["ConfigOptions"] = options.Split(';');
-            return new[] { board };
+            boards.Add(board);
+            return boards;
         }
+
+        public void Dispose() { }
     }
 
-    public class ManagementObject
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose() { }
+    }
+
+    public class ManagementObject : IDisposable
     {
         internal Dictionary<string, object> Properties = new Dictionary<string, object>();
 
         public object this[string propertyName] => Properties[propertyName];
+
+        public void Dispose() { }
     }
 }

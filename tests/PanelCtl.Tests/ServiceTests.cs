@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace PanelCtl.Tests
@@ -103,6 +104,17 @@ namespace PanelCtl.Tests
             using ServicePanel panel = new ServicePanel();
             panel.Service.Stop();
             Assert.True(panel.Helper.WaitFor("Close"));
+        }
+
+        [Fact]
+        public void FunKeyPressWithNoTouchHelperIsDoneWith()
+        {
+            using ServicePanel panel = new ServicePanel();
+            panel.Helper.Stop();
+            string log = Path.Combine(panel.Directory, "Log.txt");
+            int ended = File.ReadAllText(log).Split("Serial_DataReceived End").Length;
+            panel.Mcu.Process.StandardInput.WriteLine("FUN");
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(log).Split("Serial_DataReceived End").Length > ended, 15000));
         }
     }
 }

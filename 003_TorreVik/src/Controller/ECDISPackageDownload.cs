@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
@@ -25,11 +26,12 @@ namespace TorreVik.Controller
         }
 
         /// <summary>
-        /// Sends whatever SendCmd holds, so the DLN loop reuses it; waits 500 ms with no buffer
-        /// discard first.
+        /// Sends whatever SendCmd holds, so the DLN loop reuses it; discards stale input first,
+        /// then waits 500 ms.
         /// </summary>
         private byte[] QueryECDISRGBCount()
         {
+            Serial.DiscardInBuffer();
             SendCommandToMCU();
             Thread.Sleep(500);
 
@@ -41,6 +43,7 @@ namespace TorreVik.Controller
         /// </summary>
         private byte[] SelectECDISMode()
         {
+            Serial.DiscardInBuffer();
             SendCommandToMCU();
             Thread.Sleep(1000);
 
@@ -73,8 +76,9 @@ namespace TorreVik.Controller
                 SendCmdLen = uartCommandLength;
                 byte[] ecdisDLN = QueryECDISRGBCount();
                 byte[] ecdisData = uartCommand.ExtractDataFromUARTCommand(ecdisDLN);
-                // Drops the first two characters of each entry before appending it.
-                buffer += asciiEncoding.GetString(ecdisData, 0, ecdisData.Length).Substring(2);
+                // Drops the first two characters of each entry before appending it; a shorter
+                // entry adds nothing.
+                buffer += asciiEncoding.GetString(ecdisData, 0, ecdisData.Length).Substring(Math.Min(2, ecdisData.Length));
             }
 
             NamedPipeServer.logger.LogEvent("path =" + savePath);

@@ -36,13 +36,14 @@ namespace TorreVik.Controller
         public void LogEvent(string message)
         {
             // With no path set, falls back to a dated file under a year and month folder next to
-            // the program.
-            if (string.IsNullOrEmpty(LogPath))
+            // the program, dated on each write.
+            string path = LogPath;
+            if (string.IsNullOrEmpty(path))
             {
-                LogPath = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", AppDomain.CurrentDomain.BaseDirectory, DateTime.Now);
+                path = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", AppDomain.CurrentDomain.BaseDirectory, DateTime.Now);
             }
 
-            FileInfo fileInfo = new FileInfo(LogPath);
+            FileInfo fileInfo = new FileInfo(path);
             if (!fileInfo.Directory.Exists)
             {
                 fileInfo.Directory.Create();
@@ -52,7 +53,7 @@ namespace TorreVik.Controller
             {
                 // FileShare.ReadWrite lets other readers keep the log open while lines are
                 // appended.
-                using (var fs = new FileStream(LogPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (var fs = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
                     using (var sw = new StreamWriter(fs))
                     {

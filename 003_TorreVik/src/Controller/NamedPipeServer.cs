@@ -217,12 +217,13 @@ namespace TorreVik.Controller
             IAsyncResult result = _npServer.BeginWrite(bytes, 0, bytes.Length, null, state);
 
             // Waits for the write to finish so the pipe is not closed while data is still being
-            // sent.
+            // sent; EndWrite then raises a write error.
             while (result.IsCompleted == false)
             {
                 //A little pause 
                 Thread.Sleep(1);
             }
+            _npServer.EndWrite(result);
         }
 
         protected override void WaitForConnection()
@@ -301,13 +302,13 @@ namespace TorreVik.Controller
         }
 
         /// <summary>
-        /// Keeps starting the helper through its scheduled task until a process with that name
-        /// exists; this blocks until it appears.
+        /// Starts the helper through its scheduled task, at most three times, until a process with
+        /// that name exists; this blocks until it appears or the tries are used up.
         /// </summary>
         void StartFuncButtonTouchUtility()
         {
             string uiName = Path.GetFileNameWithoutExtension("./FuncButtonTouch.exe");
-            while (true)
+            for (int attempt = 0; attempt < 3; attempt++)
             {
                 if (Process.GetProcessesByName(uiName).Count() == 0)
                 {
@@ -315,7 +316,7 @@ namespace TorreVik.Controller
                     logger.LogEvent("Start [FuncButtonTouch]");
                     try
                     {
-                        var schtasks = new Process
+                        using var schtasks = new Process
                         {
                             StartInfo =
                             {

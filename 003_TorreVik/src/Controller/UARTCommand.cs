@@ -299,9 +299,10 @@ namespace TorreVik.Controller
             string retval = string.Empty;
 
             // With several base boards, the last one returned wins.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_BaseBoard");
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_BaseBoard");
+            using ManagementObjectCollection boards = searcher.Get();
 
-            foreach (ManagementObject wmi in searcher.Get())
+            foreach (ManagementObject wmi in boards)
             {
                 string[] configurationOption = (string[])wmi["ConfigOptions"];
                 int configurationIndex = 1;     // "---X10H170E00-RT-----MS-V2.0:'Manufacturer::OEM Identifier'.
@@ -311,6 +312,7 @@ namespace TorreVik.Controller
                     configurationIndex = 0;     //"---X10H170E00-RT-----MS-V2.0:'OEM Identifier'.
                 // The model name is always the first ten characters, so a shorter option throws.
                 retval = configurationOption[configurationIndex].Substring(0, 10);
+                wmi.Dispose();
             }
             return retval;
         }
