@@ -40,10 +40,14 @@ namespace MxPanelConfiguration.ViewModels.Pages
             }
             try
             {
-                // A zero return is treated as success; any other return shows no message at all.
+                // A zero return is treated as success; any other return shows the error.
                 if (MainWindow.MxSetOSDConfig(value, result) == 0)
                 {
                     MessageBox.Show("OSD config has been set.");
+                }
+                else
+                {
+                    MessageBox.Show("Error: Set OSD failed.");
                 }
             }
             catch (Exception e)

@@ -43,11 +43,15 @@ namespace MxPanelConfiguration.ViewModels.Pages
             }
             try
             {
-                // Only a zero return confirms the change to the user; other return codes pass
-                // silently.
+                // Only a zero return confirms the change to the user; other return codes show the
+                // error.
                 if (MainWindow.MxSetPanelTouchControl(value, result) == 0)
                 {
                     MessageBox.Show("Panel touch mode has been set.");
+                }
+                else
+                {
+                    MessageBox.Show("Error: Set panel touch mode failed.");
                 }
             }
             catch (Exception e)
