@@ -11,11 +11,7 @@ namespace MxPanelConfiguration.ViewModels.Pages
         private bool _isPanelTouchModeSetEnabled;
         [ObservableProperty] private string _panelTouchModeText = "Disable";
 
-        /// <summary>
-        /// This property carries the panel touch state even though it shares its name with the OSD
-        /// page property, and bindings rely on that name.
-        /// </summary>
-        public bool IsOSDModeSetEnabled
+        public bool IsPanelTouchModeSetEnabled
         {
             get => _isPanelTouchModeSetEnabled;
             set
@@ -33,7 +29,7 @@ namespace MxPanelConfiguration.ViewModels.Pages
             StringBuilder result = new StringBuilder();
             int value = 0;
             // The device takes 1 for touch on and 0 for off.
-            if (IsOSDModeSetEnabled)
+            if (IsPanelTouchModeSetEnabled)
             {
                 value = 1;
             }
@@ -73,12 +69,12 @@ namespace MxPanelConfiguration.ViewModels.Pages
                 if (int.Parse(result.ToString()) != 0)
                 {
                     PanelTouchModeText = "Enable";
-                    IsOSDModeSetEnabled = true;
+                    IsPanelTouchModeSetEnabled = true;
                 }
                 else
                 {
                     PanelTouchModeText = "Disable";
-                    IsOSDModeSetEnabled = false;
+                    IsPanelTouchModeSetEnabled = false;
                 }
             }
             catch (Exception e)
