@@ -787,7 +787,7 @@ namespace mx_mpc_panel_ctl
 
                 // With the default parser, unknown options or help/version requests are reported
                 // by the library itself, and HandleParseError adds nothing on top.
-                var ret = Parser.Default.ParseArguments<Options>(args)
+                Parser.Default.ParseArguments<Options>(args)
                     .WithParsed(RunOptions)
                     .WithNotParsed(HandleParseError);
             }

@@ -24,7 +24,6 @@ namespace TorreVik.Controller
         private Message _recvMessage;
         private UARTCommand _uartCommand;
         private string _requestMsgType;
-        int recvFormate;
         /// <summary>
         /// Relative path, so the log lands in the current working directory.
         /// </summary>
@@ -167,16 +166,14 @@ namespace TorreVik.Controller
             // A one-byte payload is sent back as a number; any other length is sent back as raw
             // bytes.
             if (recvValue.Length == 1)
-                recvFormate = (int)MSG_Format.INTEGER;
+                _recvMessage.Format = (int)MSG_Format.INTEGER;
             else
-                recvFormate = (int)MSG_Format.STRING;
-
-            _recvMessage.Format = recvFormate;
+                _recvMessage.Format = (int)MSG_Format.STRING;
         }
 
         protected override void ConvertMsgToCommand(string message)
         {
-            Message reqMessage = new Message();
+            Message reqMessage;
             byte[] sendCmd;
             int sendCmdLen = 0;
 
@@ -203,18 +200,16 @@ namespace TorreVik.Controller
 
         protected override void SendMsgToUtility()
         {
-            object state = new object();
-            string str = JsonConvert.SerializeObject(_recvMessage);
             byte[] bytes;
 
-            // INTEGER replies go out as a 4-byte int taken from the first data byte; the JSON text
-            // in str is not sent.
+            // INTEGER replies go out as a 4-byte int taken from the first data byte; the message
+            // itself is not sent as JSON.
             if (_recvMessage.Format == (int)Message.MSG_Format.INTEGER)
                 bytes = BitConverter.GetBytes((int)_recvMessage.Data[0]);
             else
                 bytes = _recvMessage.Data;
 
-            IAsyncResult result = _npServer.BeginWrite(bytes, 0, bytes.Length, null, state);
+            IAsyncResult result = _npServer.BeginWrite(bytes, 0, bytes.Length, null, null);
 
             // Waits for the write to finish so the pipe is not closed while data is still being
             // sent; EndWrite then raises a write error.
