@@ -195,7 +195,7 @@ namespace mx_mpc_panel_ctl
         /// Writes the label then each byte as two hex digits followed by a space, for example bytes
         /// 1 and 255 print as "01 FF ".
         /// </summary>
-        static void Print_retrunValue(string value, byte[] returnValue)
+        static void Print_returnValue(string value, byte[] returnValue)
         {
             Console.Write(value);
             foreach(byte b in returnValue)
@@ -415,7 +415,7 @@ namespace mx_mpc_panel_ctl
                             Console.WriteLine("Get Light sensor level brightness fail");
                             // Printed even after a failure message, showing the zeroed or partly
                             // filled buffer.
-                            Print_retrunValue("Light sensor level brightness: ", dllReturnValue);
+                            Print_returnValue("Light sensor level brightness: ", dllReturnValue);
                         break;
                     }
                 case "SET_LSB":
@@ -481,7 +481,7 @@ namespace mx_mpc_panel_ctl
                         byte[] dllReturnValue = new byte[2];
                         if (MxGetLSRawData(dllReturnValue, dllReturnValue.Length) != 0)
                             Console.WriteLine("Get Light sensor raw data fail");
-                        Print_retrunValue("Light sensor raw data: ", dllReturnValue);
+                        Print_returnValue("Light sensor raw data: ", dllReturnValue);
                         break;
                     }
                 case "GET_PIS":
@@ -489,7 +489,7 @@ namespace mx_mpc_panel_ctl
                         byte[] dllReturnValue = new byte[2];
                         if (MxGetPanelIndexSelect(dllReturnValue, dllReturnValue.Length) != 0)
                             Console.WriteLine("Get Panel Index fail");
-                        Print_retrunValue("Panel Index select: ", dllReturnValue);
+                        Print_returnValue("Panel Index select: ", dllReturnValue);
                         break;
                     }
                 case "GET_LSL":
@@ -499,7 +499,7 @@ namespace mx_mpc_panel_ctl
                         byte[] dllReturnValue = new byte[14];
                         if (MxGetLSLLimit(dllReturnValue, dllReturnValue.Length) != 0)
                             Console.WriteLine("Get Light sensor level limit fail");
-                        Print_retrunValue("Light sensor level limit: ", dllReturnValue);
+                        Print_returnValue("Light sensor level limit: ", dllReturnValue);
                         break;
                     }
                 case "SET_LSL":

@@ -27,7 +27,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -61,12 +61,12 @@ namespace TorreVik.Controller
         {
             // Fixed 256 bytes; a longer reply stays in the port and is dropped by the next
             // DiscardInBuffer.
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
             // Blocks until at least one byte arrives or ReadTimeout passes, then throws
             // TimeoutException. The byte count is not kept.
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
 
     }
@@ -80,7 +80,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -108,10 +108,10 @@ namespace TorreVik.Controller
         byte[] ReceiveResponseDataFromMCU()
         {
             // Zero-filled beyond the bytes actually received.
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -124,7 +124,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -151,10 +151,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -167,7 +167,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -194,10 +194,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -210,7 +210,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -238,10 +238,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -254,7 +254,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -282,10 +282,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -298,7 +298,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -325,10 +325,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 
@@ -341,7 +341,7 @@ namespace TorreVik.Controller
             this.SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
             // empty
         }
@@ -368,10 +368,10 @@ namespace TorreVik.Controller
 
         byte[] ReceiveResponseDataFromMCU()
         {
-            byte[] RecevieComMCU = new byte[256];
+            byte[] ReceiveComMCU = new byte[256];
 
-            this.Serial.Read(RecevieComMCU, 0, 256); 
-            return RecevieComMCU;
+            this.Serial.Read(ReceiveComMCU, 0, 256); 
+            return ReceiveComMCU;
         }
     }
 }

@@ -15,6 +15,6 @@ namespace TorreVik.Controller
         /// Returns the raw reply buffer, or null when the operation has nothing to send.
         /// </summary>
         public abstract byte[] QueryDataFromMCU();
-        public abstract void ProccessDataFromMCU();
+        public abstract void ProcessDataFromMCU();
     }
 }

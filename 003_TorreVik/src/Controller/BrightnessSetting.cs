@@ -12,7 +12,7 @@ namespace TorreVik.Controller
             SendCmdLen = sendCmdLen;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
         }
 

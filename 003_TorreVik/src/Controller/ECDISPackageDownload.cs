@@ -21,7 +21,7 @@ namespace TorreVik.Controller
             CmdString = cmdString;
         }
 
-        public override void ProccessDataFromMCU()
+        public override void ProcessDataFromMCU()
         {
         }
 

@@ -6,6 +6,6 @@ namespace TorreVik.Controller
     public interface IMCUData
     {
         byte[] QueryDataFromMCU(); 
-        void ProccessDataFromMCU(); 
+        void ProcessDataFromMCU(); 
     }
 }

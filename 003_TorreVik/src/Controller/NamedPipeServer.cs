@@ -138,7 +138,7 @@ namespace TorreVik.Controller
                 if (send != null)
                 {
                     ConvertCommandToMsg(send);
-                    MCUData.ProccessDataFromMCU();
+                    MCUData.ProcessDataFromMCU();
                     SendMsgToUtility();
                 }
 
