@@ -1,9 +1,4 @@
-using Newtonsoft.Json;
-using System.Diagnostics.Metrics;
 using System.IO.Ports;
-using System.Net.Sockets;
-using System.Dynamic;
-using System.Runtime.CompilerServices;
 
 namespace TorreVik.Controller
 {

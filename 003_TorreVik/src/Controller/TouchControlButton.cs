@@ -48,7 +48,7 @@ namespace TorreVik.Controller
                     else
                         adjustData[positionAdjustData++] = receiveData[indexReceiveData];
                 }
-                adjustData[(UARTCommand._lenPosition)] = 0X01;
+                adjustData[UARTCommand._lenPosition] = 0X01;
                 return adjustData;
             }
             return receiveData;
